@@ -5,7 +5,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Data;
 using System.Drawing;
-using TorleVio.Web.UI.Controls.Util.Excel;
+using ClosedXML.Excel;
 using System.Web;
 
 namespace TorleVio.Web.UI.Controls {
