@@ -18,9 +18,9 @@ namespace TorleVio.Component.Log {
 			dirActual = Path.GetDirectoryName(Assembly.GetExecutingAssembly()
 			  .GetName().CodeBase);
 			string arch;
-			// Strips the "file:\" prefix that GetDirectoryName leaves from the CodeBase URI, so
-			// the result is a plain path.
-			arch = dirActual.Replace("file:\\", "") + "\\log.txt";
+			// Strips the "file:\" (Windows) or "file:" (Mono) prefix that GetDirectoryName leaves
+			// from the CodeBase URI, so the result is a plain path on either.
+			arch = Path.Combine(dirActual.Replace("file:\\", "").Replace("file:", ""), "log.txt");
 			FileStream fs;
 			if (File.Exists(arch)) {
 				fs = new FileStream(arch, FileMode.Append, FileAccess.Write);

@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace TorleVio.Tests
+{
+    [Collection("log")]
+    public class LogTests
+    {
+        internal static string LogPath
+        {
+            get
+            {
+                string dll = new Uri(typeof(TorleVio.Component.Log.Log).Assembly.CodeBase).LocalPath;
+                return Path.Combine(Path.GetDirectoryName(dll), "log.txt");
+            }
+        }
+
+        [Fact]
+        public void EachOverloadAppendsAnEntryToLogTxt()
+        {
+            File.Delete(LogPath);
+            TorleVio.Component.Log.Log.WriteLog("hola", "Prueba");
+            TorleVio.Component.Log.Log.WriteLog(new Exception("externa", new Exception("interna")), "Otra");
+
+            string[] lines = File.ReadAllLines(LogPath);
+            int first = Array.FindIndex(lines, l => l.StartsWith("**** Error en --> [Prueba]"));
+            int second = Array.FindIndex(lines, l => l.StartsWith("**** Error en --> [Otra]"));
+            Assert.True(first >= 0 && second > first);
+            Assert.Equal("hola", lines[first + 1]);
+            Assert.Equal("externa", lines[second + 1]);
+            Assert.Equal("interna", lines[second + 2]);
+        }
+    }
+}
