@@ -4,7 +4,6 @@ using Xunit;
 
 namespace TorleVio.Tests
 {
-    [Collection("log")]
     public class LogTests
     {
         internal static string LogPath
