@@ -22,7 +22,7 @@ namespace TorleVio.Web.UI.Controls
 		/// Child controls are created only in CreateChildControls, so every member that reaches
 		/// them calls EnsureChildControls first; otherwise these fields are still null.
 		/// </summary>
-		TextBox TxtControl;
+		System.Web.UI.WebControls.TextBox TxtControl;
 		RequiredFieldValidator rfvControl;
 		ValidatorCalloutExtender vceControl;
 		FilteredTextBoxExtender ftControl;
@@ -220,7 +220,7 @@ namespace TorleVio.Web.UI.Controls
 		private static readonly object EventTextChanged = new object();
 
 		[Category("Controls"), DefaultValue(""), Localizable(true), Bindable(true)]
-		public TextBox ControlTextBox
+		public System.Web.UI.WebControls.TextBox ControlTextBox
 		{
 			get 
 			{ 
@@ -377,7 +377,7 @@ namespace TorleVio.Web.UI.Controls
 			// share a page.
 			this.Controls.Clear();
 
-			TxtControl = new TextBox();
+			TxtControl = new System.Web.UI.WebControls.TextBox();
 			TxtControl.ID = "TxtControl1";
             TxtControl.TextChanged += new EventHandler(_textBox_TextChanged);
             TxtControl.Style.Add(HtmlTextWriterStyle.TextAlign, "Right");

@@ -50,6 +50,7 @@ namespace AjaxControlToolkit
     /// A list that renders its items as a select, or, where DropDownStyle lets the user type, as
     /// a text input with a datalist; a typed text that matches no item is inserted as a new one.
     /// </summary>
+    [ValidationProperty("SelectedItem")]
     public class ComboBox : ListControl, IPostBackDataHandler
     {
         public ComboBoxStyle DropDownStyle

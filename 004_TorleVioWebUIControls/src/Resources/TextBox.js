@@ -1,0 +1,10 @@
+// Límite de caracteres de un TextBox multilínea (textarea no respeta maxlength).
+function MaxNumber(box, max) {
+    var key = window.event ? window.event.keyCode : 0;
+    var edit = key === 8 || key === 9 || key === 46 || (key >= 35 && key <= 40);
+    return max <= 0 || edit || box.value.length < max;
+}
+
+function MaxNumberChange(box, max) {
+    if (max > 0 && box.value.length > max) box.value = box.value.substring(0, max);
+}

@@ -1,0 +1,16 @@
+// Validación del TextBoxNumeric: mode 0 con máscara (se quitan las comas), 1 con filtro.
+function ValidNumber(box, mode) {
+    var text = String(mode) === "0" ? box.value.replace(/,/g, "") : box.value;
+    if (text === "" || /^-?\d+(\.\d+)?$/.test(text)) return true;
+    box.value = "";
+    return false;
+}
+
+function MaxNumber(box, max) {
+    var key = window.event ? window.event.keyCode : 0;
+    return max <= 0 || key === 8 || key === 9 || key === 46 || (key >= 35 && key <= 40) || box.value.length < max;
+}
+
+function MaxNumberChange(box, max) {
+    if (max > 0 && box.value.length > max) box.value = box.value.substring(0, max);
+}
