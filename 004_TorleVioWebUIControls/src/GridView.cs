@@ -378,8 +378,6 @@ namespace TorleVio.Web.UI.Controls {
                     }
                 }
 
-                writer.RenderEndTag();
-
                 writer.RenderEndTag(); // Tr
                 writer.RenderEndTag(); // Table
                 writer.RenderEndTag(); // Div
@@ -683,6 +681,9 @@ namespace TorleVio.Web.UI.Controls {
                     // Ends the response here, so the page does not render after the file.
                     Page.Response.End();
                 }
+            } catch (System.Threading.ThreadAbortException) {
+                // Response.End ends the request by aborting the thread; the abort must go on.
+                throw;
             } catch (Exception) {
                 return false;
             }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
@@ -7,24 +6,11 @@ using TorleVio.Web.UI.Controls;
 
 namespace TorleVio.Tests.Web
 {
-    /// <summary>
-    /// A page with each control, built in code; it writes the events it saw and the messages of
-    /// the validators that failed into a pre with id "log".
-    /// </summary>
-    public class ControlsPage : Page
+    /// <summary>A page with each control; it logs the events it saw and the failed validators.</summary>
+    public class ControlsPage : TestPage
     {
-        readonly List<string> log = new List<string>();
-        readonly Literal salida = new Literal();
-
-        protected override void OnInit(EventArgs e)
+        protected override void AddControls(HtmlForm form)
         {
-            Controls.Add(new LiteralControl("<!DOCTYPE html><html>"));
-            Controls.Add(new HtmlHead());
-            Controls.Add(new LiteralControl("<body>"));
-            var form = new HtmlForm { ID = "form1" };
-            Controls.Add(form);
-            Controls.Add(new LiteralControl("</body></html>"));
-
             var chk = new TorleVio.Web.UI.Controls.CheckBox { ID = "chk", Text = "Activo" };
             chk.CheckedChanged += Evento;
             var cmb = new TorleVio.Web.UI.Controls.ComboBox { ID = "cmb", EnabledValidator = true, ErrorMessage = "Elija una opción" };
@@ -43,11 +29,10 @@ namespace TorleVio.Tests.Web
             var num = new TextBoxNumeric { ID = "num", EnabledValidator = true, ErrorMessage = "Número requerido" };
             num.TextChanged += Evento;
             var largo = new TextBoxNumeric { ID = "largo", MaxLength = 8, EnabledMasked = true };
-            foreach (Control control in new Control[] { chk, cmb, ddl, txt, exp, multi, num, largo, salida })
+            foreach (Control control in new Control[] { chk, cmb, ddl, txt, exp, multi, num, largo })
             {
                 form.Controls.Add(control);
             }
-            base.OnInit(e);
         }
 
         void Evento(object sender, EventArgs e)
@@ -72,7 +57,6 @@ namespace TorleVio.Tests.Web
                 TextBoxNumeric num = (TextBoxNumeric)FindControl("num");
                 log.Add("valor:" + num.Value);
             }
-            salida.Text = "<pre id=\"log\">" + string.Join("|", log) + "</pre>";
             base.OnPreRender(e);
         }
     }

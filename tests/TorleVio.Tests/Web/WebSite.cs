@@ -60,6 +60,7 @@ namespace TorleVio.Tests.Web
                     File.WriteAllText(Path.Combine(dir, "Web.config"),
                         "<configuration><system.web><httpHandlers>" +
                         "<add verb=\"*\" path=\"controles.aspx\" type=\"TorleVio.Tests.Web.ControlsPage, TorleVio.Tests\" />" +
+                        "<add verb=\"*\" path=\"grid.aspx\" type=\"TorleVio.Tests.Web.GridPage, TorleVio.Tests\" />" +
                         "</httpHandlers></system.web></configuration>");
                     site = (WebSite)ApplicationHost.CreateApplicationHost(typeof(WebSite), "/", dir);
                 }
