@@ -585,9 +585,9 @@ namespace TorleVio.Web.UI.Controls {
         /// </summary>
         private System.Data.DataTable getDataTable() {
             System.Data.DataTable dtexport = new DataTable();
-            // With no header row, the table has no columns, so writing the first cell of any row
-            // fails.
-            if (HeaderRow != null) {
+            // Mono builds no header row when ShowHeader is off (as AllowScroll sets it), so the
+            // columns are also built whenever there are rows to write.
+            if (HeaderRow != null || Rows.Count > 0) {
                 for (int i = 0; i < this.Columns.Count; i++) {
                     // DataTable column names must be unique, so two grid columns with the same
                     // header text throw here.

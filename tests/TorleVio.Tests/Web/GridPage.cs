@@ -7,7 +7,7 @@ namespace TorleVio.Tests.Web
 {
     /// <summary>
     /// A GridView bound to rows of its own; ?modo= plano, scroll (scroll, paging and sorting),
-    /// excel and csv (export on load), vacio (CSV export of an empty grid).
+    /// excel (export on load, in scroll mode) and csv (export on load), vacio (CSV export of an empty grid).
     /// </summary>
     public class GridPage : TestPage
     {
@@ -29,9 +29,10 @@ namespace TorleVio.Tests.Web
             grid.Columns.Add(new BoundField { DataField = "Oculta", HeaderText = "Oculta", Visible = false });
             grid.Columns.Add(new BoundField { DataField = "Monto", HeaderText = "Monto", FooterText = "150.5", ItemStyle = { Width = 80 } });
             grid.Columns.Add(new ButtonField { HeaderText = "Acción", Text = "Ver", ItemStyle = { Width = 40 } });
+            grid.AllowScroll = Modo == "scroll" || Modo == "excel";
             if (Modo == "scroll")
             {
-                grid.AllowScroll = grid.AllowPaging = grid.AllowSorting = true;
+                grid.AllowPaging = grid.AllowSorting = true;
                 grid.PageSize = 2;
                 grid.Height = 120;
             }
