@@ -8,7 +8,8 @@ function ValidNumber(box, mode) {
 
 function MaxNumber(box, max) {
     var key = window.event ? window.event.keyCode : 0;
-    return max <= 0 || key === 8 || key === 9 || key === 46 || (key >= 35 && key <= 40) || box.value.length < max;
+    var edit = key === 8 || key === 9 || key === 46 || (key >= 35 && key <= 40);
+    return max <= 0 || edit || box.value.length < max;
 }
 
 function MaxNumberChange(box, max) {
