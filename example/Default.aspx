@@ -2,6 +2,7 @@
 <!DOCTYPE html>
 <html>
 <head runat="server">
+    <meta charset="utf-8" />
     <title>TorleVio: ejemplo</title>
 </head>
 <body>
@@ -9,6 +10,7 @@
         <h2>Permisos</h2>
         Usuario: <tv:TextBox ID="txtUsuario" runat="server" Text="demo" EnabledValidator="true" ErrorMessage="Escriba un usuario" />
         <asp:Button ID="btnPermisos" runat="server" Text="Ver permisos" ValidationGroup="permisos" OnClick="btnPermisos_Click" />
+        <asp:ValidationSummary ID="vsPermisos" runat="server" ValidationGroup="permisos" />
         <p><asp:Label ID="lblPermisos" runat="server" /></p>
 
         <h2>Nuevo registro</h2>

@@ -29,6 +29,7 @@ namespace Ejemplo
 
         protected void btnPermisos_Click(object sender, EventArgs e)
         {
+            if (!IsValid) return;
             var permisos = new Permisos("Seguridad");
             PermisoModulo modulo = permisos.ObtenModulo(txtUsuario.Text);
             Perfil perfil = permisos.ObtenPerfil(txtUsuario.Text);
