@@ -599,9 +599,9 @@ namespace TorleVio.Web.UI.Controls {
                 DataRow dr = dtexport.NewRow();
 
                 for (int i = 0; i < row.Cells.Count; i++) {
-                    // Only the cell Text is read. Template or control content that leaves Text
-                    // empty exports as an empty value.
-                    dr[i] = row.Cells[i].Text.Replace("&nbsp;", "");
+                    // Only the cell Text is read, HTML-decoded as in the CSV export. Template or
+                    // control content that leaves Text empty exports as an empty value.
+                    dr[i] = HttpUtility.HtmlDecode(row.Cells[i].Text.Replace("&nbsp;", ""));
                 }
 
                 dtexport.Rows.Add(dr);
@@ -611,7 +611,7 @@ namespace TorleVio.Web.UI.Controls {
             if (FooterRow != null) {
                 DataRow dr = dtexport.NewRow();
                 for (int i = 0; i < FooterRow.Cells.Count; i++) {
-                    dr[i] = FooterRow.Cells[i].Text.Replace("&nbsp;", "");
+                    dr[i] = HttpUtility.HtmlDecode(FooterRow.Cells[i].Text.Replace("&nbsp;", ""));
                 }
 
                 dtexport.Rows.Add(dr);

@@ -60,12 +60,13 @@ namespace TorleVio.Tests
         }
 
         [Fact]
-        public void ToExportExcelSendsTheVisibleColumnsFromTheSecondRowWithTheFooterLast()
+        public void ToExportExcelSendsTheVisibleColumnsDecodedFromTheSecondRowWithTheFooterLast()
         {
             Answer answer = Grid("excel");
             Assert.Contains("content-disposition: attachment;filename=Mi_Hoja.xlsx", answer.Headers);
             IXLWorksheet hoja = new XLWorkbook(new MemoryStream(answer.Body)).Worksheet("Mi Hoja");
             Assert.Equal(new[] { "Id", "Nombre", "Monto", "Acción" }, hoja.Row(2).Cells(1, 4).Select(c => c.GetString()));
+            Assert.Equal(new[] { "1", "Ana & Luis" }, hoja.Row(3).Cells(1, 2).Select(c => c.GetString()));
             Assert.Equal(new[] { "2", "Beto", "21.0", "" }, hoja.Row(4).Cells(1, 4).Select(c => c.GetString()));
             Assert.Equal(new[] { "Total", "", "150.5", "" }, hoja.Row(8).Cells(1, 4).Select(c => c.GetString()));
             Assert.True(hoja.Row(9).IsEmpty());
