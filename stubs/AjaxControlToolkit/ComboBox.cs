@@ -48,7 +48,8 @@ namespace AjaxControlToolkit
 
     /// <summary>
     /// A list that renders its items as a select, or, where DropDownStyle lets the user type, as
-    /// a text input with a datalist; a typed text that matches no item is inserted as a new one.
+    /// a text input with a datalist of the item texts; a typed text that matches no item is
+    /// inserted as a new one.
     /// </summary>
     [ValidationProperty("SelectedItem")]
     public class ComboBox : ListControl, IPostBackDataHandler
@@ -127,7 +128,14 @@ namespace AjaxControlToolkit
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_list");
                 writer.RenderBeginTag("datalist");
-                base.RenderContents(writer);
+                foreach (ListItem item in Items)
+                {
+                    // A picked option fills the input with its value, so it carries the text that
+                    // LoadPostData matches.
+                    writer.AddAttribute(HtmlTextWriterAttribute.Value, item.Text);
+                    writer.RenderBeginTag(HtmlTextWriterTag.Option);
+                    writer.RenderEndTag();
+                }
                 writer.RenderEndTag();
             }
         }
