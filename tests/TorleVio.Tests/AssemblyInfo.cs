@@ -1,4 +1,4 @@
 using Xunit;
 
-// The data access classes keep their connection and transaction in static fields.
+// The tests share one log.txt, one database and one web site.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Threading.Tasks;
 using TorleVio.Component.DataAccess.MySQL;
 using Xunit;
 using P = TorleVio.Component.DataAccess.MySQL.MySQLParameter;
@@ -59,6 +60,23 @@ namespace TorleVio.Tests
             var sql = new MySQL();
             Assert.Throws<MySQLException>(() => sql.ExecuteNonQueryStoreProcedure("spAltaFalla", Parametros(Nombre("sin transaccion")), false));
             Assert.Equal(1, sql.ExecuteQuerySP("spBuscaPrueba", Parametros(Nombre("sin transaccion"))).Tables[0].Rows.Count);
+        }
+
+        [Fact]
+        public void AFailureOutsideMySqlRollsBackSoTheNextCallRuns()
+        {
+            var sql = new MySQL();
+            Assert.ThrowsAny<Exception>(() => sql.ExecuteNonQueryStoreProcedure("spAltaPrueba", Parametros(Nombre("mal monto"),
+                new P("pMonto", "no es número", P.vEnumMySqlDbType.vDecimal, P.vEnumParameterDirection.vInput))));
+            sql.ExecuteNonQueryStoreProcedure("spAltaPrueba", Parametros(Nombre("despues del fallo"),
+                new P("pMonto", 1m, P.vEnumMySqlDbType.vDecimal, P.vEnumParameterDirection.vInput)));
+            Assert.Equal(1, sql.ExecuteQuerySP("spBuscaPrueba", Parametros(Nombre("despues del fallo"))).Tables[0].Rows.Count);
+        }
+
+        [Fact]
+        public void InstancesOnSeveralThreadsKeepTheirOwnConnections()
+        {
+            Parallel.For(0, 40, i => Assert.Equal(2, new MySQL().ExecuteQueryStoreProcedure("spDosConjuntos").Tables.Count));
         }
 
         [Fact]

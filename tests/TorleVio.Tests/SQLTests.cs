@@ -1,6 +1,9 @@
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Threading.Tasks;
 using TorleVio.Component.DataAccess.SQLServer;
 using Xunit;
 using P = TorleVio.Component.DataAccess.SQLServer.SQLParameter;
@@ -61,7 +64,8 @@ namespace TorleVio.Tests
         [Fact]
         public void QueriesReturnOneTablePerResultSet()
         {
-            foreach (DataSet ds in new[] { new SQL().ExecuteQueryStoreProcedure("spDosConjuntos"), new SQL().ExecuteQuerySP("spDosConjuntos") })
+            foreach (DataSet ds in new[] { new SQL().ExecuteQueryStoreProcedure("spDosConjuntos"), new SQL().ExecuteQuerySP("spDosConjuntos"),
+                new SQL().ExecuteQueryStoreProcedure("spDosConjuntos", true) })
             {
                 Assert.Equal(2, ds.Tables.Count);
                 Assert.Equal(1, ds.Tables[0].Rows[0]["uno"]);
@@ -87,11 +91,43 @@ namespace TorleVio.Tests
         }
 
         [Fact]
-        public void AFailureOutsideSqlReadsErrorEnLaAplicacion()
+        public void AFailureOutsideSqlReadsErrorEnLaAplicacionAndRollsBackSoTheNextCallRuns()
         {
-            var error = Assert.Throws<SQLException>(() => new SQL().ExecuteNonQueryStoreProcedure("spAltaPrueba", Parametros(Nombre("x"),
+            var sql = new SQL();
+            var error = Assert.Throws<SQLException>(() => sql.ExecuteNonQueryStoreProcedure("spAltaPrueba", Parametros(Nombre("x"),
                 new P("@pMonto", "no es número", P.vEnumSqlDbType.Decimal, P.vEnumParameterDirection.vInput))));
             Assert.Equal("Error en la aplicación", error.Message);
+            sql.ExecuteNonQueryStoreProcedure("spAltaPrueba", Parametros(Nombre("tras fallo sql"),
+                new P("@pMonto", 1m, P.vEnumSqlDbType.Decimal, P.vEnumParameterDirection.vInput)));
+
+            Assert.Throws<SQLException>(() => sql.ExecuteQueryStoreProcedure("spAltaPrueba", Parametros(Nombre("y"),
+                new P("@pMonto", "no es número", P.vEnumSqlDbType.Decimal, P.vEnumParameterDirection.vInput))));
+            Assert.Equal(1, sql.ExecuteQueryStoreProcedure("spBuscaPrueba", Parametros(Nombre("tras fallo sql"))).Tables[0].Rows.Count);
+        }
+
+        [Fact]
+        public void AFailingReaderCallReturnsItsConnection()
+        {
+            SqlConnection.ClearAllPools();
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Throws<SQLException>(() => new SQL().ExecuteReaderProcedure("spBuscaPrueba", Parametros(
+                    new P("@pNombre", "no es número", P.vEnumSqlDbType.Decimal, P.vEnumParameterDirection.vInput))));
+            }
+            Assert.True(ConexionesAbiertas() <= 1);
+        }
+
+        [Fact]
+        public void InstancesOnSeveralThreadsKeepTheirOwnConnections()
+        {
+            Parallel.For(0, 40, i => Assert.Equal(2, new SQL().ExecuteQueryStoreProcedure("spDosConjuntos").Tables.Count));
+        }
+
+        /// <summary>This process's open connections to the SQL Server stand-in (port 14330, as in App.config).</summary>
+        static int ConexionesAbiertas()
+        {
+            return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+                .Count(c => c.RemoteEndPoint.Port == 14330 && c.State == TcpState.Established);
         }
     }
 }

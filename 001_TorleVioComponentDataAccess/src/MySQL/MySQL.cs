@@ -1,3 +1,4 @@
+using System;
 using System.Configuration;
 using System.Data;
 using MySql.Data.MySqlClient;
@@ -6,30 +7,30 @@ using TorleVio.Component.DataAccess.SQLServer;
 namespace TorleVio.Component.DataAccess.MySQL
 {
     /// <summary>
-    /// Runs stored procedures against MySQL. Every field below is static, so all instances share
-    /// one connection, command, transaction and reader, and each constructor call resets them.
+    /// Runs stored procedures against MySQL. Each instance keeps its own connection, command,
+    /// transaction and reader, so one instance serves one caller at a time.
     /// </summary>
     public class MySQL
     {
         #region " Atributos de la Clase "
 
         //Indica la cadena de conexión 
-        private static string sConnectionString = string.Empty;
+        private string sConnectionString = string.Empty;
 
         //Indica la varible de Transaccion.
-        private static MySqlTransaction oTransaction;
+        private MySqlTransaction oTransaction;
 
         //Indica la el objeto SqlConnection.		
-        private static MySqlConnection oConnection;
+        private MySqlConnection oConnection;
 
         //Indica la el objeto SqlCommand.
-        private static MySqlCommand oCommand;
+        private MySqlCommand oCommand;
 
         //Indica la el objeto SqlDataReader;
-        private static MySqlDataReader oDataReader;
+        private MySqlDataReader oDataReader;
 
         //Indica el objeto SqlParameter
-        private static MySqlParameter oPr;
+        private MySqlParameter oPr;
 
         #endregion
 
@@ -51,7 +52,7 @@ namespace TorleVio.Component.DataAccess.MySQL
         {
             try
             {
-                // Each call replaces the shared connection with a newly opened one, so any reader
+                // Each call replaces the instance's connection with a newly opened one, so any reader
                 // still open from an earlier call is left on its old connection.
                 OpenConnection();
 
@@ -83,7 +84,9 @@ namespace TorleVio.Component.DataAccess.MySQL
             catch (MySqlException ex)
             {
                 // Only MySqlException is wrapped, and its text passes through unchanged; other
-                // exceptions propagate as they are.
+                // exceptions propagate as they are. No reader owns the connection, so it is
+                // closed here.
+                CloseConnection();
                 throw new MySQLException(ex.Message, ex);
 
             }
@@ -134,7 +137,7 @@ namespace TorleVio.Component.DataAccess.MySQL
             try
             {
                 OpenConnection();
-                // A transaction still held in the shared field is reused instead of starting a
+                // A transaction still held in the field is reused instead of starting a
                 // second one, and is not committed when isNormalTransaction is false.
                 if (oTransaction == null)
                 {
@@ -167,7 +170,7 @@ namespace TorleVio.Component.DataAccess.MySQL
                 oCommand.ExecuteNonQuery();
                 if (isNormalTransaction)
                 {
-                    // Committing clears the shared field, so the next call with
+                    // Committing clears the field, so the next call with
                     // isNormalTransaction set begins a new transaction.
                     CommitTransaction();
                 }
@@ -190,9 +193,22 @@ namespace TorleVio.Component.DataAccess.MySQL
                 }
                 throw new MySQLException(ex.Message, ex);
             }
+            catch (Exception)
+            {
+                // Any other failure, such as a parameter value that cannot be converted, rolls
+                // back as well, so the transaction does not outlive its connection.
+                if (oTransaction != null)
+                {
+                    if (isNormalTransaction)
+                    {
+                        RollbackTransaction();
+                    }
+                }
+                throw;
+            }
             finally
             {
-                // CloseConnection dereferences the shared connection and assumes OpenConnection
+                // CloseConnection dereferences the connection and assumes OpenConnection
                 // has already assigned it.
                 CloseConnection();
                 if (oCommand != null)
@@ -226,9 +242,9 @@ namespace TorleVio.Component.DataAccess.MySQL
         /// <summary>
         /// Metodo que Ejecuta el Command sin transaccion o con transaccion
         /// </summary> 
-        public void ExecuteQueryStoreProcedure(string pSPName, bool isNormalTransaction)
+        public DataSet ExecuteQueryStoreProcedure(string pSPName, bool isNormalTransaction)
         {
-            ExecuteQueryStoreProcedure(pSPName, null, isNormalTransaction, false);
+            return ExecuteQueryStoreProcedure(pSPName, null, isNormalTransaction, false);
         }
 
         /// <summary>
@@ -309,6 +325,17 @@ namespace TorleVio.Component.DataAccess.MySQL
                 }
 
                 throw new MySQLException(ex.Message, ex);
+            }
+            catch (Exception)
+            {
+                if (oTransaction != null)
+                {
+                    if (isNormalTransaction)
+                    {
+                        RollbackTransaction();
+                    }
+                }
+                throw;
             }
             finally
             {
@@ -401,8 +428,8 @@ namespace TorleVio.Component.DataAccess.MySQL
         /// </summary> 
         public MySQL()
         {
-            // This overwrites the shared string and clears all shared state for every instance,
-            // including any transaction in progress.
+            // Reads the "ConnectionString" entry; the instance starts with no connection or
+            // transaction.
             sConnectionString = this.ConnectionString();
 
             oTransaction = null;

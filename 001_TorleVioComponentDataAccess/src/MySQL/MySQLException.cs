@@ -21,6 +21,7 @@ namespace TorleVio.Component.DataAccess.MySQL
         {
         }
         protected MySQLException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
 
         }

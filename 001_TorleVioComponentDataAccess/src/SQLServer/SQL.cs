@@ -13,22 +13,22 @@ namespace TorleVio.Component.DataAccess.SQLServer
         #region " Atributos de la Clase "
 
         //Indica la cadena de conexión 
-        private static string sConnectionString = string.Empty;
+        private string sConnectionString = string.Empty;
 
         //Indica la varible de Transaccion.
-        private static SqlTransaction oTransaction;
+        private SqlTransaction oTransaction;
 
         //Indica la el objeto SqlConnection.		
-        private static SqlConnection oConnection;
+        private SqlConnection oConnection;
 
         //Indica la el objeto SqlCommand.
-        private static SqlCommand oCommand;
+        private SqlCommand oCommand;
 
         //Indica la el objeto SqlDataReader;
-        private static SqlDataReader oDataReader;
+        private SqlDataReader oDataReader;
 
         //Indica el objeto SqlParameter
-        private static SqlParameter oPr;
+        private SqlParameter oPr;
 
         #endregion
 
@@ -88,6 +88,8 @@ namespace TorleVio.Component.DataAccess.SQLServer
                 {
                     sErrorMessage = "Error en acceso a datos";
                 }
+                // No reader owns the connection, so it is closed here.
+                CloseConnection();
                 throw new SQLException(sErrorMessage, exp);
             }
 
@@ -97,6 +99,11 @@ namespace TorleVio.Component.DataAccess.SQLServer
                 // Any non-SQL failure, such as a configuration or connection setup error, is
                 // reported with a fixed message but still logged in full.
                 sErrorMessage = "Error en la aplicación";
+                // The connection is null only when building it failed.
+                if (oConnection != null)
+                {
+                    CloseConnection();
+                }
                 throw new SQLException(sErrorMessage, exp);
 
             }
@@ -145,8 +152,8 @@ namespace TorleVio.Component.DataAccess.SQLServer
             try
             {
                 OpenConnection();
-                // An existing shared transaction is reused and, when isNormalTransaction is false,
-                // left open for a later call to commit.
+                // An existing transaction of this instance is reused and, when isNormalTransaction
+                // is false, left open for a later call to commit.
                 if (oTransaction == null)
                 {
                     if (isNormalTransaction)
@@ -209,6 +216,14 @@ namespace TorleVio.Component.DataAccess.SQLServer
 
             catch (Exception exp)
             {
+                // A failure outside SQL, such as a value that cannot be converted, rolls back too.
+                if (oTransaction != null)
+                {
+                    if (isNormalTransaction)
+                    {
+                        RollbackTransaction();
+                    }
+                }
                 sErrorMessage = "Error en la aplicación";
                 throw new SQLException(sErrorMessage, exp);
 
@@ -247,9 +262,9 @@ namespace TorleVio.Component.DataAccess.SQLServer
         /// <summary>
         /// Metodo que Ejecuta el Command sin transaccion o con transaccion
         /// </summary> 
-        public void ExecuteQueryStoreProcedure(string pSPName, bool isNormalTransaction)
+        public DataSet ExecuteQueryStoreProcedure(string pSPName, bool isNormalTransaction)
         {
-            ExecuteQueryStoreProcedure(pSPName, null, isNormalTransaction, false);
+            return ExecuteQueryStoreProcedure(pSPName, null, isNormalTransaction, false);
         }
 
         /// <summary>
@@ -341,7 +356,14 @@ namespace TorleVio.Component.DataAccess.SQLServer
             catch (Exception exp)
             {
                 // This also catches exceptions raised by Commit or by CloseConnection inside the
-                // try block.
+                // try block. A transaction begun here is rolled back, as for a SQL error.
+                if (oTransaction != null)
+                {
+                    if (isNormalTransaction)
+                    {
+                        RollbackTransaction();
+                    }
+                }
                 sErrorMessage = "Error en la aplicación";
                 throw new SQLException(sErrorMessage, exp);
             }
@@ -379,8 +401,8 @@ namespace TorleVio.Component.DataAccess.SQLServer
         /// </summary> 
         public void OpenConnection()
         {
-            // A new connection replaces the shared one on every call; a reader from an earlier
-            // call keeps its own connection.
+            // A new connection replaces the instance's connection on every call; a reader from an
+            // earlier call keeps its own connection.
             oConnection = new SqlConnection(sConnectionString);
 
             oConnection.Open();
@@ -402,7 +424,7 @@ namespace TorleVio.Component.DataAccess.SQLServer
         /// </summary> 
         public void BeginTransaction()
         {
-            // The shared transaction belongs to the connection open at this moment; a later
+            // The transaction belongs to the connection open at this moment; a later
             // OpenConnection replaces that connection.
             oTransaction = oConnection.BeginTransaction();
         }
@@ -435,7 +457,7 @@ namespace TorleVio.Component.DataAccess.SQLServer
         /// </summary> 
         public SQL()
         {
-            // Reads the connection string named "BD", and resets shared state for all instances.
+            // Reads the connection string named "BD"; the instance starts with no connection.
             sConnectionString = this.ConnectionString();
 
             oTransaction = null;

@@ -21,12 +21,11 @@ namespace TorleVio.Component.DataAccess.SQLServer
         /// Error con mensaje
         /// </summary>
         /// <param name="message"></param>
-        public SQLException(string message) : base(message)
+        public SQLException(string message) : base("Error en acceso a datos")
         {
             // Every constructed exception writes to the log, so it should be built once per
-            // failure.
+            // failure. The log keeps the message; the exception shows the generic text.
             Log.Log.WriteLog((String)(message), "DataAccess");
-            message = "Error en acceso  datos";
         }
         /// <summary>
         /// Mensaje
@@ -42,10 +41,9 @@ namespace TorleVio.Component.DataAccess.SQLServer
 
 
         /// <summary>
-        /// The deserialization constructor restores no state, so the message and inner exception
-        /// are not carried over.
+        /// The deserialization constructor restores the message and inner exception.
         /// </summary>
-        protected SQLException(SerializationInfo info, StreamingContext context)
+        protected SQLException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
     }
