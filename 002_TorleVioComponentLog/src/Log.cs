@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 namespace TorleVio.Component.Log {
 	public static class Log {
 		public static void WriteLog(string exception, string desc) {
@@ -11,8 +12,10 @@ namespace TorleVio.Component.Log {
 		}
 		/// <summary>
 		/// Writes beside the assembly's CodeBase directory; msgException wins over exception when
-		/// both are non-empty, and with neither only the header line is written.
+		/// both are non-empty, and with neither only the header line is written. One thread writes
+		/// at a time, so a second writer does not find the file already open.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private static void WriteLog(string msgException, Exception exception, string desc) {
 			string dirActual;
 			dirActual = Path.GetDirectoryName(Assembly.GetExecutingAssembly()

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace TorleVio.Tests
@@ -29,6 +31,14 @@ namespace TorleVio.Tests
             Assert.Equal("hola", lines[first + 1]);
             Assert.Equal("externa", lines[second + 1]);
             Assert.Equal("interna", lines[second + 2]);
+        }
+
+        [Fact]
+        public void EntriesWrittenFromSeveralThreadsAllReachTheLog()
+        {
+            File.Delete(LogPath);
+            Parallel.For(0, 20, i => TorleVio.Component.Log.Log.WriteLog("hilo " + i, "Hilos"));
+            Assert.Equal(20, File.ReadAllLines(LogPath).Count(l => l.StartsWith("**** Error en --> [Hilos]")));
         }
     }
 }
