@@ -192,10 +192,10 @@ namespace TorleVio.Web.UI.Controls
             {
                 if (Page != null)
                 {
-                    // Relative paths are resolved against the page's folder, using the page's
+                    // The paths are resolved against the application's root, using the page's
                     // current theme.
-                    this.tbeControl.UncheckedImageUrl = Page.ResolveUrl("App_Themes/" + this.Page.Theme + "/Images/checkbox_off.gif");
-                    this.tbeControl.CheckedImageUrl = Page.ResolveUrl("App_Themes/" + this.Page.Theme + "/Images/checkbox_on.gif");
+                    this.tbeControl.UncheckedImageUrl = Page.ResolveUrl("~/App_Themes/" + this.Page.Theme + "/Images/checkbox_off.gif");
+                    this.tbeControl.CheckedImageUrl = Page.ResolveUrl("~/App_Themes/" + this.Page.Theme + "/Images/checkbox_on.gif");
                 }
                 else
                 {
@@ -227,9 +227,9 @@ namespace TorleVio.Web.UI.Controls
             {
                 hgenerico = new HtmlGenericControl("link");
                 hgenerico.ID = "StyleControls";
-                // GetType() means a subclass from another assembly looks up this resource in its
-                // own assembly.
-                hgenerico.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "TorleVio.Web.UI.Controls.Controls.css"));
+                // typeof(CheckBox) means a subclass from another assembly still finds this
+                // resource in this assembly.
+                hgenerico.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(typeof(CheckBox), "TorleVio.Web.UI.Controls.Controls.css"));
                 hgenerico.Attributes.Add("type", "text/css");
                 hgenerico.Attributes.Add("rel", "stylesheet");
                 this.Page.Header.Controls.Add(hgenerico);

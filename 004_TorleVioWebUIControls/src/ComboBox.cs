@@ -459,7 +459,7 @@ namespace TorleVio.Web.UI.Controls
 				css.ID = "StyleControls";
 				// The stylesheet is served as an embedded web resource of this assembly, so the
 				// resource name must match the embedded file name exactly.
-				css.Attributes.Add("href", Page.ClientScript.GetWebResourceUrl(GetType(), "TorleVio.Web.UI.Controls.Controls.css"));
+				css.Attributes.Add("href", Page.ClientScript.GetWebResourceUrl(typeof(ComboBox), "TorleVio.Web.UI.Controls.Controls.css"));
 				css.Attributes.Add("type", "text/css");
 				css.Attributes.Add("rel", "stylesheet");
 				Page.Header.Controls.Add(css);
@@ -486,7 +486,7 @@ namespace TorleVio.Web.UI.Controls
 						writer.AddAttribute(HtmlTextWriterAttribute.Cellspacing, "0", false);
 						writer.RenderBeginTag(HtmlTextWriterTag.Table);
 						writer.RenderBeginTag(HtmlTextWriterTag.Tr);
-							writer.AddAttribute(HtmlTextWriterAttribute.Id, "bcmb");
+							writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_bcmb");
 							writer.AddAttribute(HtmlTextWriterAttribute.Class, "bcmb");
 							writer.RenderBeginTag(HtmlTextWriterTag.Td);
 							// With an empty list nothing is tagged, and the combo renders with no

@@ -338,9 +338,9 @@ namespace TorleVio.Web.UI.Controls
 			lseControl = new ListSearchExtender();
 			lseControl.ID = "lseControl1";
 			lseControl.TargetControlID = ddlControl.ID;
-			// IsSorted tells the extender the items are already in order. With StartsWith
-			// matching, typing "ca" selects the first item whose text begins with "ca".
-			lseControl.IsSorted = true;
+			// The items keep the order they were added in, so the extender searches them all. With
+			// StartsWith matching, typing "ca" selects the first item whose text begins with "ca".
+			lseControl.IsSorted = false;
 			lseControl.PromptCssClass = "ListSearchExtenderPrompt";
 			lseControl.PromptText = "Escriba para buscar";
 			// After 2000 ms without a keystroke the typed query is reset, so the next key starts a
@@ -372,7 +372,7 @@ namespace TorleVio.Web.UI.Controls
             {
                 HtmlGenericControl css = new HtmlGenericControl("link");
                 css.ID = "StyleControls";
-                css.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "TorleVio.Web.UI.Controls.Controls.css"));
+                css.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(typeof(DropDownList), "TorleVio.Web.UI.Controls.Controls.css"));
                 css.Attributes.Add("type", "text/css");
                 css.Attributes.Add("rel", "stylesheet");
                 this.Page.Header.Controls.Add(css);

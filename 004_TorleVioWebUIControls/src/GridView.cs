@@ -106,7 +106,9 @@ namespace TorleVio.Web.UI.Controls {
             }
             set {
                 ViewState["_AllowScroll"] = value;
-                this.ShowHeader = false;
+                if (value) {
+                    this.ShowHeader = false;
+                }
             }
         }
         #endregion
@@ -132,7 +134,7 @@ namespace TorleVio.Web.UI.Controls {
             if (!flag) {
                 HtmlGenericControl relation = new HtmlGenericControl("link");
                 relation.ID = "StyleControls";
-                relation.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "TorleVio.Web.UI.Controls.Controls.css"));
+                relation.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(typeof(GridView), "TorleVio.Web.UI.Controls.Controls.css"));
                 relation.Attributes.Add("type", "text/css");
                 relation.Attributes.Add("rel", "stylesheet");
                 this.Page.Header.Controls.Add(relation);
@@ -297,10 +299,9 @@ namespace TorleVio.Web.UI.Controls {
                         writer.RenderBeginTag(HtmlTextWriterTag.Td);
 
                         if (AllowSorting) {
-                            // The link posts "Sort$" followed by the field's ToString() text. The
-                            // sort expression the server receives depends on what that returns for
-                            // each field type.
-                            writer.WriteFullBeginTag("a class='gridViewSortHeader' href=\"javascript:__doPostBack('" + this.UniqueID + "','Sort$" + dc.ToString() + "')\"" + ">" + dc.HeaderText + "</a");
+                            // The link posts "Sort$" followed by the field's sort expression, as the
+                            // base header's sort links do.
+                            writer.WriteFullBeginTag("a class='gridViewSortHeader' href=\"javascript:__doPostBack('" + this.UniqueID + "','Sort$" + dc.SortExpression + "')\"" + ">" + dc.HeaderText + "</a");
                         } else {
                             writer.Write(dc.HeaderText);
                         }
@@ -367,7 +368,7 @@ namespace TorleVio.Web.UI.Controls {
                         if (dc.ItemStyle.Width.Value > 17 && !flagWidth) {
                             flagWidth = true;
 
-                            writer.AddAttribute(HtmlTextWriterAttribute.Style, "word-wrap:break-word;width:" + (dc.ItemStyle.Width.Value - 17).ToString() + ";padding-left:2px;padding-right:2px;");
+                            writer.AddAttribute(HtmlTextWriterAttribute.Style, "word-wrap:break-word;width:" + new Unit(dc.ItemStyle.Width.Value - 17, dc.ItemStyle.Width.Type).ToString() + ";padding-left:2px;padding-right:2px;");
                         } else {
                             writer.AddAttribute(HtmlTextWriterAttribute.Style, "word-wrap:break-word;width:" + dc.ItemStyle.Width.ToString() + ";padding-left:2px;padding-right:2px;");
                         }
@@ -388,7 +389,7 @@ namespace TorleVio.Web.UI.Controls {
                 if (AllowPaging) {
                     writer.AddAttribute(HtmlTextWriterAttribute.Id, "footerPag", false);
                     writer.AddAttribute(HtmlTextWriterAttribute.Class, "gridViewFooterPag", false);
-                    writer.AddAttribute(HtmlTextWriterAttribute.Style, "width: " + gridWidth.Value.ToString() + unitWidth + ";text-aling:right");
+                    writer.AddAttribute(HtmlTextWriterAttribute.Style, "width: " + gridWidth.Value.ToString() + unitWidth + ";text-align:right");
                     writer.RenderBeginTag(HtmlTextWriterTag.Div);
 
                     // Last and Next are left out on the final page and when there are no pages.
@@ -580,18 +581,20 @@ namespace TorleVio.Web.UI.Controls {
         }
 
         /// <summary>
-        /// Builds one column per grid column, hidden ones included, and fills it from the cell
-        /// text. Hidden columns are dropped by header text at the end.
+        /// Builds one column per cell of the grid's rows, hidden ones included, and fills it from
+        /// the cell text. Hidden columns are dropped by position at the end.
         /// </summary>
         private System.Data.DataTable getDataTable() {
             System.Data.DataTable dtexport = new DataTable();
+            DataControlField[] fields = new DataControlField[0];
             // Mono builds no header row when ShowHeader is off (as AllowScroll sets it), so the
             // columns are also built whenever there are rows to write.
             if (HeaderRow != null || Rows.Count > 0) {
-                for (int i = 0; i < this.Columns.Count; i++) {
+                fields = getFields(HeaderRow ?? Rows[0]);
+                for (int i = 0; i < fields.Length; i++) {
                     // DataTable column names must be unique, so two grid columns with the same
                     // header text throw here.
-                    dtexport.Columns.Add(this.Columns[i].HeaderText);
+                    dtexport.Columns.Add(fields[i].HeaderText);
                 }
             }
 
@@ -617,19 +620,28 @@ namespace TorleVio.Web.UI.Controls {
                 dtexport.Rows.Add(dr);
             }
 
-            foreach (DataControlField column in this.Columns) {
-                if (column.Visible == false) {
+            for (int columnIndex = fields.Length - 1; columnIndex >= 0; columnIndex--) {
+                if (fields[columnIndex].Visible == false) {
 
-                    // The removal matches by header text. Hidden columns are taken out after the
-                    // fill, so the cell indexes above still line up with the grid's column
-                    // indexes.
-                    int columnIndex = dtexport.Columns.IndexOf(column.HeaderText);
-                    if (columnIndex >= 0) {
-                        dtexport.Columns.RemoveAt(columnIndex);
-                    }
+                    // The removal goes by position, last first, so a column without header text
+                    // goes too. Hidden columns are taken out after the fill, so the cell indexes
+                    // above still line up with the grid's cells.
+                    dtexport.Columns.RemoveAt(columnIndex);
                 }
             }
             return dtexport;
+        }
+
+        /// <summary>
+        /// The field behind each cell of a row: the declared columns and those the grid generates
+        /// (auto-generated columns, select or edit button), in the row's order.
+        /// </summary>
+        private DataControlField[] getFields(GridViewRow row) {
+            DataControlField[] fields = new DataControlField[row.Cells.Count];
+            for (int i = 0; i < fields.Length; i++) {
+                fields[i] = ((DataControlFieldCell)row.Cells[i]).ContainingField;
+            }
+            return fields;
         }
 
         /// <summary>
@@ -645,22 +657,23 @@ namespace TorleVio.Web.UI.Controls {
                     Page.Response.ContentType = "application/text";
 
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                    DataControlField[] fields = getFields(Rows[0]);
                     //add header row
-                    for (int i = 0; i < Columns.Count; i++) {
+                    for (int i = 0; i < fields.Length; i++) {
                         // Hidden columns and the "Acción" column are left out, and the row loop
                         // below skips the same ones.
-                        if (Columns[i].Visible == true && Columns[i].HeaderText != "Acción") {
+                        if (fields[i].Visible == true && fields[i].HeaderText != "Acción") {
                             // Each value, the last one included, is followed by a comma, so every
                             // line ends in a comma. Values are not quoted, so a comma inside a
                             // value shifts the fields after it.
-                            sb.Append(HttpUtility.HtmlDecode(Columns[i].HeaderText) + ',');
+                            sb.Append(HttpUtility.HtmlDecode(fields[i].HeaderText) + ',');
                         }
                     }
                     //append new line
                     sb.Append("\r\n");
                     for (int x = 0; x < Rows.Count; x++) {
-                        for (int k = 0; k < Columns.Count; k++) {
-                            if (Columns[k].Visible == true && Columns[k].HeaderText != "Acción") {
+                        for (int k = 0; k < fields.Length; k++) {
+                            if (fields[k].Visible == true && fields[k].HeaderText != "Acción") {
                                 // A cell holding only "&nbsp;" is written as an empty field. Other
                                 // text is HTML-decoded first.
                                 if (Rows[x].Cells[k].Text == "&nbsp;")

@@ -626,7 +626,7 @@ namespace TorleVio.Web.UI.Controls
             {
                 HtmlGenericControl includeControl = new HtmlGenericControl("link");
                 includeControl.ID = "StyleControls";
-                includeControl.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(this.GetType(), resname));
+                includeControl.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(typeof(TextBox), resname));
                 includeControl.Attributes.Add("type", "text/css");
                 includeControl.Attributes.Add("rel", "stylesheet");
                 this.Page.Header.Controls.Add(includeControl);

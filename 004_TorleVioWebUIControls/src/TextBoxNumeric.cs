@@ -49,10 +49,9 @@ namespace TorleVio.Web.UI.Controls
             get
             {
                 EnsureChildControls();
-                // Empty text maps to null. Any other text goes through Convert.ToDecimal with the
-                // current culture, so text it cannot parse, such as a lone "-", throws a
-                // FormatException.
-                return (!string.IsNullOrEmpty(TxtControl.Text) ? Convert.ToDecimal(TxtControl.Text) : (decimal?)null);
+                // Empty text maps to null, and so does text that is not a number with the current
+                // culture, such as a lone "-".
+                return (decimal.TryParse(TxtControl.Text, out decimal valor) ? valor : (decimal?)null);
             }
             set
             {
@@ -441,7 +440,7 @@ namespace TorleVio.Web.UI.Controls
             {
                 HtmlGenericControl css = new HtmlGenericControl("link");
                 css.ID = "StyleControls";
-                css.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "TorleVio.Web.UI.Controls.Controls.css"));
+                css.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(typeof(TextBoxNumeric), "TorleVio.Web.UI.Controls.Controls.css"));
                 css.Attributes.Add("type", "text/css");
                 css.Attributes.Add("rel", "stylesheet");
                 this.Page.Header.Controls.Add(css);

@@ -47,6 +47,7 @@ namespace TorleVio.Tests
             Assert.Matches("<div id=\"gCaption\"[^>]*>\\s*Lista\\s*</div>", html);
             string encabezado = Regex.Match(html, "<div id=\"gHeader\".*?</div>", RegexOptions.Singleline).Value;
             Assert.Equal(new[] { "Id", "Nombre", "Monto", "Acción" }, Regex.Matches(encabezado, "'Sort\\$[^']*'\\)\">([^<]*)</a>").Cast<Match>().Select(m => m.Groups[1].Value));
+            Assert.Contains("'Sort$IdRegistro')\">Id</a>", encabezado);
             Assert.Matches("<div id=\"bodyTable\"[^>]*overflow-y: scroll;\">\\s*<table[^>]*id=\"grid\"", html);
             Assert.Contains("<div id=\"footerScroll\" onscroll=\"scrollHorizontal(this);\"", html);
             Assert.Contains("Pag. 1 de 3", html);
@@ -70,6 +71,10 @@ namespace TorleVio.Tests
             Assert.Equal(new[] { "2", "Beto", "21.0", "" }, hoja.Row(4).Cells(1, 4).Select(c => c.GetString()));
             Assert.Equal(new[] { "Total", "", "150.5", "" }, hoja.Row(8).Cells(1, 4).Select(c => c.GetString()));
             Assert.True(hoja.Row(9).IsEmpty());
+
+            hoja = new XLWorkbook(new MemoryStream(Grid("excel&auto=1").Body)).Worksheet("Mi Hoja");
+            Assert.Equal(new[] { "IdRegistro", "Nombre", "Oculta", "Monto" }, hoja.Row(2).Cells(1, 4).Select(c => c.GetString()));
+            Assert.Equal(new[] { "2", "Beto", "oculto", "21.0" }, hoja.Row(4).Cells(1, 4).Select(c => c.GetString()));
         }
 
         [Fact]
@@ -79,6 +84,8 @@ namespace TorleVio.Tests
             Assert.Contains("content-disposition: attachment;filename=grid.csv", answer.Headers);
             Assert.Equal("Id,Nombre,Monto,\r\n1,Ana & Luis,10.5,\r\n2,Beto,21.0,\r\n3,Carla,31.5,\r\n4,Dora,42.0,\r\n5,Eli,52.5,\r\n",
                 Encoding.Unicode.GetString(answer.Body));
+
+            Assert.StartsWith("IdRegistro,Nombre,Oculta,Monto,\r\n1,Ana & Luis,oculto,10.5,\r\n", Encoding.Unicode.GetString(Grid("csv&auto=1").Body));
 
             answer = Grid("vacio");
             Assert.DoesNotContain("content-disposition", answer.Headers);

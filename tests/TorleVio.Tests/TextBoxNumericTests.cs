@@ -6,7 +6,7 @@ namespace TorleVio.Tests
     public class TextBoxNumericTests
     {
         [Fact]
-        public void ValueReadsAndWritesADecimalAndEmptyTextReadsNull()
+        public void ValueReadsAndWritesADecimalAndEmptyOrNonNumericTextReadsNull()
         {
             var box = new TextBoxNumeric();
             Assert.Null(box.Value);
@@ -14,6 +14,8 @@ namespace TorleVio.Tests
             Assert.Equal(1234.5m, box.Value);
             box.Value = null;
             Assert.Equal(string.Empty, box.Text);
+            box.Text = "-";
+            Assert.Null(box.Value);
         }
     }
 }

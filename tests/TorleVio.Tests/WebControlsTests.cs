@@ -31,6 +31,8 @@ namespace TorleVio.Tests
             Assert.Matches("<input id=\"chk_CheckBox1\" type=\"checkbox\" name=\"chk\\$CheckBox1\"", html);
             Assert.Contains("data-extender=\"ToggleButtonExtender\" data-target=\"chk_CheckBox1\"", html);
             Assert.Contains("chk:CheckBox", Postear("chk$CheckBox1", "on"));
+            // Its images are found from the application's root, also for a page in a folder.
+            Assert.Contains("data-uncheckedimageurl=\"/App_Themes/", WebSite.Current.Get("sub/controles.aspx").Text);
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace TorleVio.Tests.Web
     {
         protected override void AddControls(HtmlForm form)
         {
-            var chk = new TorleVio.Web.UI.Controls.CheckBox { ID = "chk", Text = "Activo" };
+            var chk = new TorleVio.Web.UI.Controls.CheckBox { ID = "chk" };
             chk.CheckedChanged += Evento;
             var cmb = new TorleVio.Web.UI.Controls.ComboBox { ID = "cmb", EnabledValidator = true, ErrorMessage = "Elija una opción" };
             cmb.AddItem("Uno", "1");
@@ -33,6 +33,8 @@ namespace TorleVio.Tests.Web
             {
                 form.Controls.Add(control);
             }
+            // Set once the box is on the page, so its children are built knowing the page.
+            chk.Text = "Activo";
         }
 
         void Evento(object sender, EventArgs e)

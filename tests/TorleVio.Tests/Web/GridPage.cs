@@ -7,7 +7,8 @@ namespace TorleVio.Tests.Web
 {
     /// <summary>
     /// A GridView bound to rows of its own; ?modo= plano, scroll (scroll, paging and sorting),
-    /// excel (export on load, in scroll mode) and csv (export on load), vacio (CSV export of an empty grid).
+    /// excel (export on load, in scroll mode) and csv (export on load), vacio (CSV export of an empty grid);
+    /// with &amp;auto=1 the columns are generated from the data.
     /// </summary>
     public class GridPage : TestPage
     {
@@ -20,15 +21,19 @@ namespace TorleVio.Tests.Web
 
         protected override void AddControls(HtmlForm form)
         {
-            grid = new TorleVio.Web.UI.Controls.GridView { ID = "grid", AutoGenerateColumns = false, Caption = "Lista", Width = 300, ShowFooter = true, AutoPostBack = true };
+            grid = new TorleVio.Web.UI.Controls.GridView { ID = "grid", Caption = "Lista", Width = 300, ShowFooter = true, AutoPostBack = true };
             grid.RowStyle.CssClass = "fila";
             grid.AlternatingRowStyle.CssClass = "alterna";
             grid.SelectedRowStyle.CssClass = "seleccionada";
-            grid.Columns.Add(new BoundField { DataField = "Id", HeaderText = "Id", FooterText = "Total", ItemStyle = { Width = 50 } });
-            grid.Columns.Add(new BoundField { DataField = "Nombre", HeaderText = "Nombre", ItemStyle = { Width = 100 } });
-            grid.Columns.Add(new BoundField { DataField = "Oculta", HeaderText = "Oculta", Visible = false });
-            grid.Columns.Add(new BoundField { DataField = "Monto", HeaderText = "Monto", FooterText = "150.5", ItemStyle = { Width = 80 } });
-            grid.Columns.Add(new ButtonField { HeaderText = "Acción", Text = "Ver", ItemStyle = { Width = 40 } });
+            grid.AutoGenerateColumns = Request.QueryString["auto"] != null;
+            if (!grid.AutoGenerateColumns)
+            {
+                grid.Columns.Add(new BoundField { DataField = "IdRegistro", HeaderText = "Id", SortExpression = "IdRegistro", FooterText = "Total", ItemStyle = { Width = 50 } });
+                grid.Columns.Add(new BoundField { DataField = "Nombre", HeaderText = "Nombre", ItemStyle = { Width = 100 } });
+                grid.Columns.Add(new BoundField { DataField = "Oculta", HeaderText = "Oculta", Visible = false });
+                grid.Columns.Add(new BoundField { DataField = "Monto", HeaderText = "Monto", FooterText = "150.5", ItemStyle = { Width = 80 } });
+                grid.Columns.Add(new ButtonField { HeaderText = "Acción", Text = "Ver", ItemStyle = { Width = 40 } });
+            }
             grid.AllowScroll = Modo == "scroll" || Modo == "excel";
             if (Modo == "scroll")
             {
@@ -44,7 +49,7 @@ namespace TorleVio.Tests.Web
         void Enlazar()
         {
             var datos = new DataTable();
-            datos.Columns.Add("Id", typeof(int));
+            datos.Columns.Add("IdRegistro", typeof(int));
             datos.Columns.Add("Nombre");
             datos.Columns.Add("Oculta");
             datos.Columns.Add("Monto", typeof(decimal));

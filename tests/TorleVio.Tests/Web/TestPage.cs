@@ -17,6 +17,8 @@ namespace TorleVio.Tests.Web
 
         protected override void OnInit(EventArgs e)
         {
+            // As a page compiled from its .aspx file knows its own path.
+            AppRelativeVirtualPath = Request.AppRelativeCurrentExecutionFilePath;
             Controls.Add(new LiteralControl("<!DOCTYPE html><html>"));
             Controls.Add(new HtmlHead());
             Controls.Add(new LiteralControl("<body>"));

@@ -60,6 +60,7 @@ namespace TorleVio.Tests.Web
                     File.WriteAllText(Path.Combine(dir, "Web.config"),
                         "<configuration><system.web><httpHandlers>" +
                         "<add verb=\"*\" path=\"controles.aspx\" type=\"TorleVio.Tests.Web.ControlsPage, TorleVio.Tests\" />" +
+                        "<add verb=\"*\" path=\"sub/controles.aspx\" type=\"TorleVio.Tests.Web.ControlsPage, TorleVio.Tests\" />" +
                         "<add verb=\"*\" path=\"grid.aspx\" type=\"TorleVio.Tests.Web.GridPage, TorleVio.Tests\" />" +
                         "</httpHandlers></system.web></configuration>");
                     site = (WebSite)ApplicationHost.CreateApplicationHost(typeof(WebSite), "/", dir);
@@ -98,6 +99,7 @@ namespace TorleVio.Tests.Web
 
         class Request : SimpleWorkerRequest
         {
+            readonly string path;
             readonly byte[] body;
             readonly MemoryStream output = new MemoryStream();
             public readonly ManualResetEvent Done = new ManualResetEvent(false);
@@ -105,8 +107,14 @@ namespace TorleVio.Tests.Web
 
             public Request(string page, string query, byte[] body) : base(page, query, TextWriter.Null)
             {
+                this.path = "/" + page;
                 this.body = body;
             }
+
+            // The whole page path, also for a page in a folder.
+            public override string GetFilePath() { return path; }
+            public override string GetUriPath() { return path; }
+            public override string GetPathInfo() { return string.Empty; }
 
             public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
             public override byte[] GetPreloadedEntityBody() { return body; }
