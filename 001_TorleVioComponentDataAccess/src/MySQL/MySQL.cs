@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.Data;
 using MySql.Data.MySqlClient;
-using TorleVio.Component.DataAccess.SQLServer;
 
 namespace TorleVio.Component.DataAccess.MySQL
 {

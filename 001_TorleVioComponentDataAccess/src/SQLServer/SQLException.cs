@@ -25,7 +25,7 @@ namespace TorleVio.Component.DataAccess.SQLServer
         {
             // Every constructed exception writes to the log, so it should be built once per
             // failure. The log keeps the message; the exception shows the generic text.
-            Log.Log.WriteLog((String)(message), "DataAccess");
+            Log.Log.WriteLog(message, "DataAccess");
         }
         /// <summary>
         /// Mensaje
