@@ -4,8 +4,8 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 namespace TorleVio.Component.Log {
 	public static class Log {
-		public static void WriteLog(string exception, string desc) {
-			WriteLog(exception, null, desc);
+		public static void WriteLog(string msgException, string desc) {
+			WriteLog(msgException, null, desc);
 		}
 		public static void WriteLog(Exception exception, string desc) {
 			WriteLog(null, exception, desc);
@@ -17,13 +17,11 @@ namespace TorleVio.Component.Log {
 		/// </summary>
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		private static void WriteLog(string msgException, Exception exception, string desc) {
-			string dirActual;
-			dirActual = Path.GetDirectoryName(Assembly.GetExecutingAssembly()
+			string dirActual = Path.GetDirectoryName(Assembly.GetExecutingAssembly()
 			  .GetName().CodeBase);
-			string arch;
 			// Strips the "file:\" (Windows) or "file:" (Mono) prefix that GetDirectoryName leaves
 			// from the CodeBase URI, so the result is a plain path on either.
-			arch = Path.Combine(dirActual.Replace("file:\\", "").Replace("file:", ""), "log.txt");
+			string arch = Path.Combine(dirActual.Replace("file:\\", "").Replace("file:", ""), "log.txt");
 			FileStream fs;
 			if (File.Exists(arch)) {
 				fs = new FileStream(arch, FileMode.Append, FileAccess.Write);
