@@ -17,21 +17,21 @@ namespace TorleVio.Component.Security
         /// The argument is the name of an entry in the configuration file's connectionStrings
         /// section, not the connection string itself.
         /// </summary>
-        public Permisos(string _connectionString)
+        public Permisos(string connectionStringName)
         {
-            ConnectionStringSettings ConnectionStringSetting =
-                ConfigurationManager.ConnectionStrings[_connectionString];
+            ConnectionStringSettings connectionStringSetting =
+                ConfigurationManager.ConnectionStrings[connectionStringName];
 
             // A missing entry or one that is empty or whitespace fails at construction, so later
             // calls never run with no connection string.
-            if (ConnectionStringSetting == null ||
-                ConnectionStringSetting.ConnectionString.Trim() == "")
+            if (connectionStringSetting == null ||
+                connectionStringSetting.ConnectionString.Trim() == "")
             {
                 throw new System.Configuration.Provider.ProviderException
                     ("Connection string cannot be blank.");
             }
 
-            this.connectionString = ConnectionStringSetting.ConnectionString;
+            this.connectionString = connectionStringSetting.ConnectionString;
         }
 
         /// <summary>
