@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -13,7 +12,7 @@ using System.Web.UI.HtmlControls;
 namespace TorleVio.Web.UI.Controls
 {
 	/// <summary>
-	/// ComboBox Web Control
+	/// DropDownList Web Control
 	/// </summary>
 	[DefaultProperty("SelectedValue"), ToolboxData("<{0}:DropDownList runat=\"server\"> </{0}:DropDownList>"), ToolboxBitmap(typeof(System.Web.UI.WebControls.DropDownList))]
     [AspNetHostingPermission(SecurityAction.Demand, Level = AspNetHostingPermissionLevel.Minimal),
@@ -28,7 +27,6 @@ namespace TorleVio.Web.UI.Controls
 		RequiredFieldValidator rfvControl;
 		ValidatorCalloutExtender vceControl;
 		ListSearchExtender lseControl;
-		ArrayList listItem;
 
 		[Category("Behavior"), DefaultValue(""), Localizable(true), Bindable(true)]
 		public bool AutoPostBack
@@ -316,7 +314,7 @@ namespace TorleVio.Web.UI.Controls
 
 			ddlControl = new System.Web.UI.WebControls.DropDownList();
 			ddlControl.ID = "ddlControl1";
-			ddlControl.SelectedIndexChanged += new EventHandler(_comboBox_SelectedIndexChanged);
+			ddlControl.SelectedIndexChanged += new EventHandler(_dropDownList_SelectedIndexChanged);
 
 			rfvControl = new RequiredFieldValidator();
 			rfvControl.ID = "rfValidator1";
@@ -357,18 +355,18 @@ namespace TorleVio.Web.UI.Controls
 
         protected override void OnPreRender(EventArgs e)
         {
-            bool flag = false;
+            bool exists = false;
             // The ID check means only the first of these controls on a page adds the shared
             // stylesheet. It needs a server-side head, since Page.Header is used directly.
             foreach (Control c in this.Page.Header.Controls)
             {
                 if (c.ID == "StyleControls")
                 {
-                    flag = true;
+                    exists = true;
                 }
             }
 
-            if (!flag)
+            if (!exists)
             {
                 HtmlGenericControl css = new HtmlGenericControl("link");
                 css.ID = "StyleControls";
@@ -468,7 +466,7 @@ namespace TorleVio.Web.UI.Controls
 			}
 		}
 
-		private void _comboBox_SelectedIndexChanged(object source, EventArgs e)
+		private void _dropDownList_SelectedIndexChanged(object source, EventArgs e)
 		{
 			// The inner list's event is re-raised with this control as the sender, so subscribers
 			// see the composite control.
