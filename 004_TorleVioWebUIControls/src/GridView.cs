@@ -120,24 +120,24 @@ namespace TorleVio.Web.UI.Controls {
         /// header ID, so the shared stylesheet is linked only once however many grids there are.
         /// </summary>
         protected override void OnPreRender(EventArgs e) {
-            bool flag = false;
+            bool exists = false;
 
             // Any header control whose ID is "StyleControls" counts as the link being present. A
             // page that already uses that ID for something else will never get the grid
             // stylesheet.
             foreach (Control c in this.Page.Header.Controls) {
                 if (c.ID == "StyleControls") {
-                    flag = true;
+                    exists = true;
                 }
             }
 
-            if (!flag) {
-                HtmlGenericControl relation = new HtmlGenericControl("link");
-                relation.ID = "StyleControls";
-                relation.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(typeof(GridView), "TorleVio.Web.UI.Controls.Controls.css"));
-                relation.Attributes.Add("type", "text/css");
-                relation.Attributes.Add("rel", "stylesheet");
-                this.Page.Header.Controls.Add(relation);
+            if (!exists) {
+                HtmlGenericControl css = new HtmlGenericControl("link");
+                css.ID = "StyleControls";
+                css.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(typeof(GridView), "TorleVio.Web.UI.Controls.Controls.css"));
+                css.Attributes.Add("type", "text/css");
+                css.Attributes.Add("rel", "stylesheet");
+                this.Page.Header.Controls.Add(css);
             }
 
             // These captions are applied on every request, so any PagerSettings text set in markup
@@ -149,11 +149,7 @@ namespace TorleVio.Web.UI.Controls {
 
             base.OnPreRender(e);
 
-            String csName = "TorleVio.Web.UI.Controls.GridView.js";
-
-            // Get a ClientScriptManager reference from the Page class.
-            ClientScriptManager cs = Page.ClientScript;
-            cs.RegisterClientScriptResource(typeof(GridView), csName);
+            Page.ClientScript.RegisterClientScriptResource(typeof(GridView), "TorleVio.Web.UI.Controls.GridView.js");
         }
 
         /// <summary>
@@ -258,39 +254,39 @@ namespace TorleVio.Web.UI.Controls {
 
                 writer.AddAttribute(HtmlTextWriterAttribute.Id, "headerTblVisible");
 
-                String tempUnit = "";
+                String columnUnit = "";
                 // The width is the sum of the visible column widths. For example, columns of 100px
                 // and 150px give 250. The unit comes from the last visible column.
-                double widthColumn = getWidth(ref tempUnit);
+                double widthColumn = getWidth(ref columnUnit);
                 this.Width = Unit.Pixel((int)widthColumn);
 
                 // The header table is 34 units wider than the columns, giving 250 + 34 = 284px in
                 // the example above. When no column sets a width, it falls back to 200px.
-                writer.AddAttribute(HtmlTextWriterAttribute.Style, "width: " + (widthColumn != 0 ? (widthColumn + 34).ToString() + tempUnit : "200px") + "; border-top-width:0px;border-right-width:1px;border-bottom-width:0px;border-left-width:0;table-layout: fixed;padding-left:1px;padding-right:1px;");
+                writer.AddAttribute(HtmlTextWriterAttribute.Style, "width: " + (widthColumn != 0 ? (widthColumn + 34).ToString() + columnUnit : "200px") + "; border-top-width:0px;border-right-width:1px;border-bottom-width:0px;border-left-width:0;table-layout: fixed;padding-left:1px;padding-right:1px;");
                 writer.AddAttribute(HtmlTextWriterAttribute.Cellspacing, "0");
                 writer.AddAttribute(HtmlTextWriterAttribute.Rules, "all");
 
                 writer.RenderBeginTag(HtmlTextWriterTag.Table);
 
-                String auxUnit = string.Empty;
+                String lastColumnUnit = string.Empty;
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
-                int countC = this.Columns.Count;
+                int columnCount = this.Columns.Count;
                 int i = 0;
                 foreach (DataControlField dc in this.Columns) {
                     if (dc.Visible) {
                         // i counts every column, including hidden ones, so this branch only runs
                         // when the very last column is visible. If it is hidden, no header cell
                         // gets the extra 18.
-                        if (countC - 1 == i) {
+                        if (columnCount - 1 == i) {
                             if (dc.ItemStyle.Width.ToString().Contains("%")) {
-                                auxUnit = "%";
+                                lastColumnUnit = "%";
                             } else {
-                                auxUnit = "px";
+                                lastColumnUnit = "px";
                             }
 
                             // The last header cell is widened by 18. A 150px column, for example,
                             // is written as 168px.
-                            writer.AddAttribute(HtmlTextWriterAttribute.Style, "word-wrap:break-word;width:" + (dc.ItemStyle.Width.Value + 18).ToString() + auxUnit + ";border-color:#BDBDBD;padding-left:2px;padding-right:2px;");
+                            writer.AddAttribute(HtmlTextWriterAttribute.Style, "word-wrap:break-word;width:" + (dc.ItemStyle.Width.Value + 18).ToString() + lastColumnUnit + ";border-color:#BDBDBD;padding-left:2px;padding-right:2px;");
 
                         } else {
                             writer.AddAttribute(HtmlTextWriterAttribute.Style, "word-wrap:break-word;width:" + dc.ItemStyle.Width.ToString() + ";border-color:#BDBDBD;padding-left:2px;padding-right:2px;");
@@ -324,8 +320,8 @@ namespace TorleVio.Web.UI.Controls {
                 writer.AddAttribute(HtmlTextWriterAttribute.Style, "width: " + gridWidth.Value.ToString() + unitWidth + "; height:" + this.Height + ";border-top-width:0px;border-bottom-width:0px;border-left-width:1px;border-right-width:1px; border-style:solid;overflow-x: hidden; overflow-y: scroll;");
                 this.Height = new Unit();
                 // The body table uses the same column sum plus 34 as the header table, so the
-                // header and body columns line up. This value is always in px, even when tempUnit
-                // is "%".
+                // header and body columns line up. This value is always in px, even when
+                // columnUnit is "%".
                 this.Style.Add("width", (widthColumn + 34).ToString() + "px");
                 this.Style.Add("table-layout", "fixed");
                 this.Style.Add("border-top-width", "0px");
@@ -345,13 +341,13 @@ namespace TorleVio.Web.UI.Controls {
                 // The horizontal scroll strip is shown only when the grid is narrower than the
                 // column sum. For example, a 200px grid with 250 of columns shows it, while a
                 // 300px grid does not.
-                writer.AddAttribute(HtmlTextWriterAttribute.Style, "width: " + gridWidth.Value.ToString() + unitWidth + "; overflow-x:" + (Convert.ToDouble(gridWidth.Value) >= widthColumn ? "none" : "auto") + "; display:" + (Convert.ToDouble(gridWidth.Value) >= widthColumn ? "none" : "block") + "; height:17px;border-width:0px;border-right-width: 1px;border-left-width: 1px;border-bottom-width: 1px; border-style:solid");
+                writer.AddAttribute(HtmlTextWriterAttribute.Style, "width: " + gridWidth.Value.ToString() + unitWidth + "; overflow-x:" + (gridWidth.Value >= widthColumn ? "none" : "auto") + "; display:" + (gridWidth.Value >= widthColumn ? "none" : "block") + "; height:17px;border-width:0px;border-right-width: 1px;border-left-width: 1px;border-bottom-width: 1px; border-style:solid");
                 writer.AddAttribute("onscroll", "scrollHorizontal(this);");
                 writer.RenderBeginTag(HtmlTextWriterTag.Div);
 
                 // This is a hidden copy of the header row that sets the scrollable width of the
                 // strip.
-                writer.AddAttribute(HtmlTextWriterAttribute.Style, "width:" + (widthColumn == 0 ? "200px" : ((widthColumn + 34).ToString() + tempUnit)) + ";border-top-width: 0px; border-right-width: 0px; border-bottom-width: 0px; border-left-width: 0px; border-collapse: collapse; table-layout: fixed;visibility:hidden;padding-left:1px;padding-right:1px;");
+                writer.AddAttribute(HtmlTextWriterAttribute.Style, "width:" + (widthColumn == 0 ? "200px" : ((widthColumn + 34).ToString() + columnUnit)) + ";border-top-width: 0px; border-right-width: 0px; border-bottom-width: 0px; border-left-width: 0px; border-collapse: collapse; table-layout: fixed;visibility:hidden;padding-left:1px;padding-right:1px;");
                 writer.AddAttribute(HtmlTextWriterAttribute.Cellspacing, "0");
                 writer.AddAttribute(HtmlTextWriterAttribute.Rules, "all");
 
@@ -359,14 +355,14 @@ namespace TorleVio.Web.UI.Controls {
 
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
 
-                bool flagWidth = false;
+                bool widthReduced = false;
 
                 foreach (DataControlField dc in this.Columns) {
                     if (dc.Visible) {
                         // Only the first visible column wider than 17 is reduced by 17. A 100px
                         // column, for example, becomes 83.
-                        if (dc.ItemStyle.Width.Value > 17 && !flagWidth) {
-                            flagWidth = true;
+                        if (dc.ItemStyle.Width.Value > 17 && !widthReduced) {
+                            widthReduced = true;
 
                             writer.AddAttribute(HtmlTextWriterAttribute.Style, "word-wrap:break-word;width:" + new Unit(dc.ItemStyle.Width.Value - 17, dc.ItemStyle.Width.Type).ToString() + ";padding-left:2px;padding-right:2px;");
                         } else {
