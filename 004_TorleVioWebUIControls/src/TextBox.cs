@@ -613,7 +613,6 @@ namespace TorleVio.Web.UI.Controls
             // one page add it to the header only once. The first instance to reach PreRender adds
             // it, and later instances find it by that ID. This needs a server-side head
             // (runat=server); otherwise Page.Header is null.
-            const string resname = "TorleVio.Web.UI.Controls.Controls.css";
             var styleFound = false;
             foreach (Control item in this.Page.Header.Controls)
             {
@@ -626,20 +625,16 @@ namespace TorleVio.Web.UI.Controls
             {
                 HtmlGenericControl includeControl = new HtmlGenericControl("link");
                 includeControl.ID = "StyleControls";
-                includeControl.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(typeof(TextBox), resname));
+                includeControl.Attributes.Add("href", this.Page.ClientScript.GetWebResourceUrl(typeof(TextBox), "TorleVio.Web.UI.Controls.Controls.css"));
                 includeControl.Attributes.Add("type", "text/css");
                 includeControl.Attributes.Add("rel", "stylesheet");
                 this.Page.Header.Controls.Add(includeControl);
             }
             base.OnPreRender(e);
 
-            string resourceName = "TorleVio.Web.UI.Controls.TextBox.js";
-
-            var script = this.Page.ClientScript;
-
             // Registration is keyed by type and resource name, so the script is emitted once per
             // page however many instances exist.
-            script.RegisterClientScriptResource(typeof(TextBox), resourceName);
+            this.Page.ClientScript.RegisterClientScriptResource(typeof(TextBox), "TorleVio.Web.UI.Controls.TextBox.js");
 
 
         }

@@ -424,7 +424,7 @@ namespace TorleVio.Web.UI.Controls
 
         protected override void OnPreRender(EventArgs e)
         {
-            bool flag = false;
+            bool exists = false;
             // This looks for the link by ID so that many controls on one page add the shared
             // stylesheet once. It needs a server-side head, since Page.Header is used without a
             // check.
@@ -432,11 +432,11 @@ namespace TorleVio.Web.UI.Controls
             {
                 if (c.ID == "StyleControls")
                 {
-                    flag = true;
+                    exists = true;
                 }
             }
 
-            if (!flag)
+            if (!exists)
             {
                 HtmlGenericControl css = new HtmlGenericControl("link");
                 css.ID = "StyleControls";
@@ -447,13 +447,9 @@ namespace TorleVio.Web.UI.Controls
             }
 
             base.OnPreRender(e);
-            string js = "TorleVio.Web.UI.Controls.TextBoxNumeric.js";
-            {
-                ClientScriptManager cs = Page.ClientScript;
-                // The script resource supplies ValidNumber, MaxNumber and MaxNumberChange, which
-                // Render wires into the text box.
-                cs.RegisterClientScriptResource(typeof(TextBoxNumeric), js);
-            }
+            // The script resource supplies ValidNumber, MaxNumber and MaxNumberChange, which
+            // Render wires into the text box.
+            Page.ClientScript.RegisterClientScriptResource(typeof(TextBoxNumeric), "TorleVio.Web.UI.Controls.TextBoxNumeric.js");
         }
 
 		protected override void Render(HtmlTextWriter writer)
